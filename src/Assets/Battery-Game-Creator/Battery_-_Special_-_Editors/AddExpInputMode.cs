@@ -10,7 +10,7 @@ public class AddExpInputMode : AddSpecialModeBase
 	private readonly AddSpecial.StringWidgetContainer windowName;
 	private readonly AddSpecial.StringWidgetContainer windowInstructions;
 	private readonly AddSpecial.SpacerWidgetContainer inputSpacer;
-	private readonly AddSpecial.HeaderButtonWidgetContainer inputLabel;
+	private readonly AddSpecial.InputWidgetHeaderContainer inputLabel;
 	private readonly AddSpecial.LLLWidgetContainer inputColumnHeaders;
 	
 	public override string Name => "Input Values Screen";
@@ -23,7 +23,7 @@ public class AddExpInputMode : AddSpecialModeBase
 		windowName = new AddSpecial.StringWidgetContainer("Window Name", "Input Window");
 		windowInstructions = new AddSpecial.StringWidgetContainer("Window Instructions", "Enter Values");
 		inputSpacer = new AddSpecial.SpacerWidgetContainer();
-		inputLabel = new AddSpecial.HeaderButtonWidgetContainer("Inputs", "Add Input");
+		inputLabel = new AddSpecial.InputWidgetHeaderContainer("Inputs", "Add Input");
 		inputColumnHeaders = new AddSpecial.LLLWidgetContainer("", "Label", "Variable Name");
 
 		inputLabel.GetButton().onClick.AddListener(AddInput);

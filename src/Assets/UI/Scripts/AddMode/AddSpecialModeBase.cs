@@ -4,13 +4,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Valve.VR.InteractionSystem;
 using BGC.IO;
 using BGC.Parameters;
-using BGC.Parameters.UI;
 using BGC.Audio.Visualization;
-using BGC.Cognitive.Video.Generation;
-using BGC.Cognitive.Numbers;
 using UnityEngine.Events;
 using BGC.Parameters.View;
 using TMPro;
@@ -302,6 +298,117 @@ namespace AddSpecial
                 CreateSettingWidget();
             }
             return button;
+        }
+    }
+
+    /// <summary>
+    /// A setting widget to display a header.
+    /// </summary>
+    public class HeaderWidgetContainer : WidgetContainer
+    {
+        private readonly string text;
+
+        public HeaderWidgetContainer(string text)
+        {
+            this.text = text;
+        }
+
+        protected override void CreateSettingWidget()
+        {
+            settingWidget = widgetFactory.GetContainerWidget(WidgetFactory.ContainerConfig.BIG_FILLER, 1);
+
+            widgetFactory.CreateLabelWidget(settingWidget, text, WidgetFactory.TextItemFormattingOptions.Header, TextAnchor.MiddleCenter);
+        }
+    }
+
+    /// <summary>
+    /// An empty setting widget to space out the ones around it.
+    /// </summary>
+    public class SpacerWidgetContainer : WidgetContainer
+    {
+        protected override void CreateSettingWidget()
+        {
+            settingWidget = widgetFactory.GetContainerWidget(WidgetFactory.ContainerConfig.BIG_FILLER, 0);
+        }
+    }
+
+    /// <summary>
+    /// A setting widget to display three labels side by side, such as column headers.
+    /// </summary>
+    public class LLLWidgetContainer : WidgetContainer
+    {
+        private readonly string label1;
+        private readonly string label2;
+        private readonly string label3;
+
+        public LLLWidgetContainer(string label1, string label2, string label3)
+        {
+            this.label1 = label1;
+            this.label2 = label2;
+            this.label3 = label3;
+        }
+
+        protected override void CreateSettingWidget()
+        {
+            settingWidget = widgetFactory.GetContainerWidget(WidgetFactory.ContainerConfig.BIG_FILLER, 3);
+
+            widgetFactory.CreateLabelWidget(settingWidget, label1, WidgetFactory.TextItemFormattingOptions.Category, TextAnchor.MiddleCenter);
+            widgetFactory.CreateLabelWidget(settingWidget, label2, WidgetFactory.TextItemFormattingOptions.Category, TextAnchor.MiddleCenter);
+            widgetFactory.CreateLabelWidget(settingWidget, label3, WidgetFactory.TextItemFormattingOptions.Category, TextAnchor.MiddleCenter);
+        }
+    }
+
+    /// <summary>
+    /// A setting widget to display a header, together with two buttons.
+    /// </summary>
+    public class HeaderButtonButtonWidgetContainer : WidgetContainer
+    {
+        private readonly string text;
+        private readonly string button1Text;
+        private readonly string button2Text;
+        private readonly WidgetFactory.ButtonFormattingOptions button1Format;
+        private readonly WidgetFactory.ButtonFormattingOptions button2Format;
+
+        private Button button1;
+        private Button button2;
+
+        public HeaderButtonButtonWidgetContainer(string text, string button1Text, string button2Text,
+            WidgetFactory.ButtonFormattingOptions button1Format, WidgetFactory.ButtonFormattingOptions button2Format)
+        {
+            this.text = text;
+            this.button1Text = button1Text;
+            this.button2Text = button2Text;
+            this.button1Format = button1Format;
+            this.button2Format = button2Format;
+        }
+
+        protected override void CreateSettingWidget()
+        {
+            settingWidget = widgetFactory.GetContainerWidget(WidgetFactory.ContainerConfig.BIG_FILLER, 3);
+
+            widgetFactory.CreateLabelWidget(settingWidget, text, WidgetFactory.TextItemFormattingOptions.Header, TextAnchor.MiddleCenter, 0, 0, 1);
+
+            button1 = widgetFactory.CreateButtonWidget(settingWidget, button1Text, null, button1Format, WidgetFactory.ContainerConfig.BASIC_STRETCH | WidgetFactory.ContainerConfig.NORMAL_FILLER).GetComponent<Button>();
+
+            button2 = widgetFactory.CreateButtonWidget(settingWidget, button2Text, null, button2Format, WidgetFactory.ContainerConfig.BASIC_STRETCH | WidgetFactory.ContainerConfig.NORMAL_FILLER).GetComponent<Button>();
+        }
+
+        public Button GetButton1()
+        {
+            if (button1 == null)
+            {
+                CreateSettingWidget();
+            }
+            return button1;
+        }
+
+        public Button GetButton2()
+        {
+            if (button2 == null)
+            {
+                CreateSettingWidget();
+            }
+            return button2;
         }
     }
 

@@ -1,10 +1,7 @@
 using BGC.Audio;
-using BGC.LogWriting;
-using BGC.Mathematics;
 using BGC.Parameters;
 using BGC.Parameters.Algorithms;
 using BGC.Scripting;
-using BGC.Scripting.Blocks;
 using BGC.UI.Dialogs;
 using BGC.UI.Panels;
 using BGC.Utility;

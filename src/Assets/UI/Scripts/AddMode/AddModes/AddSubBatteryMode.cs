@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using BGC.Parameters.UI;
 
 public class AddSubBatteryMode : AddSpecialModeBase
 {

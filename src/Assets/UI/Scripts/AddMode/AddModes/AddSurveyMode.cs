@@ -1,8 +1,5 @@
 using UnityEngine;
-using Valve.VR.InteractionSystem;
-using Valve.VR;
 
-using BGC.Parameters.UI;
 using System;
 
 public class AddSurveyMode : AddSpecialModeBase

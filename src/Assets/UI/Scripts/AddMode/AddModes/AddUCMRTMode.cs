@@ -1,5 +1,4 @@
 using UnityEngine;
-using BGC.Parameters.UI;
 
 public class AddUCMRTMode : AddSpecialModeBase
 {

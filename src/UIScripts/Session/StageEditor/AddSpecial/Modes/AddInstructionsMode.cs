@@ -1,6 +1,5 @@
 using BGC.Parameters.View;
 using BGC.UI.Dialogs;
-using BGC.UI.EditorUI;
 using BGC.UI.Panels;
 using System;
 using System.Collections.Generic;
