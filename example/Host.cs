@@ -20,6 +20,7 @@ public class Host
 	private readonly List<GameObject> roots = new List<GameObject>();
 	private readonly List<Component> controls = new List<Component>();
 	private readonly GameObject frame;
+	private readonly BGCClipPlayer clipPlayer;
 
 	public StageEditorPanel Editor { get; }
 	public OpenIntervalTaskEngine Engine { get; }
@@ -43,7 +44,8 @@ public class Host
 
 		GameObject engine = Root("OpenIntervalTask");
 		Engine = engine.AddComponent<OpenIntervalTaskEngine>();
-		Set(Engine, "clipPlayer", engine.AddComponent<BGCClipPlayer>());
+		clipPlayer = engine.AddComponent<BGCClipPlayer>();
+		Set(Engine, "clipPlayer", clipPlayer);
 		Set(Engine, "progressBarUI", Label(engine, "Progress").gameObject.AddComponent<ProgressBarUI>());
 		Set(Engine, "ParameterDisplay", Label(engine, "ParameterDisplay"));
 		Set(Engine, "instructionsText", Label(engine, "Instructions"));
@@ -151,6 +153,10 @@ public class Host
 			{
 				screen.AppendLine(row);
 			}
+		}
+		if (shown == Engine.gameObject && clipPlayer.IsPlaying)
+		{
+			screen.AppendLine("(a tone is playing)");
 		}
 		if (ModalDialog.IsOpen)
 		{
