@@ -29,10 +29,10 @@ public abstract class HostTest : IDisposable
 	}
 
 	/// <summary>Builds the scene; modes read the saved batteries and assessments when they are made.</summary>
-	protected void Start(params string[] commands)
+	protected string Start(params string[] commands)
 	{
 		host = new Host(folder);
-		Do(commands);
+		return Do(commands);
 	}
 
 	protected string Do(params string[] commands)
