@@ -52,11 +52,11 @@ public class Host
 		Set(Engine, "responseLightNeutral", Light(engine, "( )"));
 		Set(Engine, "responseLightIlluminated", Light(engine, "(*)"));
 		Set(Engine, "taskButton", ButtonWidget(engine, "Respond"));
-		Set(Engine, "quitButton", ButtonWidget(engine, "Quit"));
+		Set(Engine, "quitButton", ButtonWidget(engine, ""));
 		GameObject errorPanel = Child(engine, "ErrorPanel");
 		Set(Engine, "errorTextPanel", errorPanel);
 		Set(Engine, "errorText", Label(errorPanel, "ErrorText"));
-		Set(Engine, "errorConfirmButton", ButtonWidget(errorPanel, "ErrorConfirm"));
+		Set(Engine, "errorConfirmButton", ButtonWidget(errorPanel, ""));
 
 		GameObject manager = Root("BatteryManager");
 		Set(manager.AddComponent<BatteryManager>(), "openIntervalTaskEngine", Engine);
@@ -220,11 +220,12 @@ public class Host
 
 	private static Image Light(GameObject parent, string name) => Child(parent, name).AddComponent<Image>();
 
-	private static Button ButtonWidget(GameObject parent, string name)
+	/// <summary>A button whose label, if not given, comes from the task's configuration.</summary>
+	private static Button ButtonWidget(GameObject parent, string label)
 	{
-		GameObject button = Child(parent, name);
+		GameObject button = Child(parent, "Button");
 		button.AddComponent<LocalizedButton>();
-		Label(button, "Label").text = name;
+		Label(button, "Label").text = label;
 		return button.AddComponent<Button>();
 	}
 

@@ -68,9 +68,10 @@ public abstract class HostTest : IDisposable
 		return assessment;
 	}
 
+	/// <summary>Waits for the next trial's tone: it is playing and Respond is enabled.</summary>
 	protected void WaitForTone()
 	{
-		for (int frame = 0; !Do("wait 0.05").Contains("(a tone is playing)"); frame++)
+		for (int frame = 0; !Do("wait 0.05").Contains("[1]<Respond>\n[2]<Quit>\n(a tone is playing)"); frame++)
 		{
 			Assert.True(frame < 100, "no tone came:\n" + screen);
 		}
