@@ -13,9 +13,10 @@ public static class Program
 
 		Directory.CreateDirectory(args[0]);
 		Host host = new Host(Path.GetFullPath(args[0]));
+		Console.Write("> ");
 		for (string line = Console.ReadLine(); line != null && line.Trim() != "quit"; line = Console.ReadLine())
 		{
-			Console.Write(host.Execute(line));
+			Console.Write(host.Execute(line) + "> ");
 		}
 	}
 }

@@ -47,13 +47,7 @@ namespace LightJson
 			this.node = node;
 		}
 
-		public JsonValue this[string key]
-		{
-			get => new JsonValue(node[key]);
-			set => node[key] = value.node?.DeepClone();
-		}
-
-		public int Count => node.Count;
+		public JsonValue this[string key] => new JsonValue(node[key]);
 
 		public bool ContainsKey(string key) => node.ContainsKey(key);
 
