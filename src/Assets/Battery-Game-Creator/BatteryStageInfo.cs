@@ -138,6 +138,16 @@ public abstract class StageVariableElement
 		{ "Type", typeNames.First(x => x.Value == type).Key },
 		{ "Key", key },
 	};
+
+	public static JsonArray SerializeAll(IEnumerable<StageVariableElement> elements)
+	{
+		JsonArray data = new JsonArray();
+		foreach (StageVariableElement element in elements)
+		{
+			data.Add(element.Serialize());
+		}
+		return data;
+	}
 }
 
 public class BatteryInfo

@@ -39,13 +39,7 @@ public class InputStageInfo : BatteryStageInfo
 	{
 		data.Add("Header", header);
 		data.Add("Body", body);
-
-		JsonArray inputs = new JsonArray();
-		foreach (InputStageElement element in inputElements)
-		{
-			inputs.Add(element.Serialize());
-		}
-		data.Add("Inputs", inputs);
+		data.Add("Inputs", StageVariableElement.SerializeAll(inputElements));
 	}
 
 	public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)

@@ -39,13 +39,7 @@ public class ReportStageInfo : BatteryStageInfo
 	{
 		data.Add("Header", header);
 		data.Add("Body", body);
-
-		JsonArray reports = new JsonArray();
-		foreach (ReportStageElement element in reportElements)
-		{
-			reports.Add(element.Serialize());
-		}
-		data.Add("Reports", reports);
+		data.Add("Reports", StageVariableElement.SerializeAll(reportElements));
 	}
 
 	public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
