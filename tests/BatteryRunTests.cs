@@ -89,6 +89,15 @@ public class BatteryRunTests : HostTest
 	}
 
 	[Fact]
+	public void StagesWithoutAScreenOrAMissingSharedAssessmentArePassedOver()
+	{
+		SaveBattery("B", new SharedAssessmentStageInfo("Gone"), new ScriptStageInfo("S", "void Run()\n{\n}"), new LocalAssessmentStageInfo(Assessment("Tones")));
+		Assert.Contains("Stage 3 of 3\nPush the button", Start("run B"));
+		Assert.Contains("[Dialog Alert: Battery Not Found] There is no battery named Nothing.", Do("click 2", "answer ok", "wait 0.1", "run Nothing"));
+		Assert.False(BatteryManager.Running);
+	}
+
+	[Fact]
 	public void BatteryWhoseVariablesMismatchDoesNotStart()
 	{
 		SaveBattery("B", new SurveyStageInfo("L", "T", "Q", "", "", "mood"), new LocalAssessmentStageInfo(Assessment("Tones", "mood")));

@@ -96,11 +96,13 @@ public class StageModelTests : HostTest
 		Assert.Equal(typeof(int), rectifier.typeMapping["mood"].valueType);
 		Assert.Empty(rectifier.unsatisfiedVariables);
 
+		rectifier.unsatisfiedVariables.Add("weight");
 		new InputStageInfo("I", "", new List<InputStageElement> { new InputStageElement("Age", typeof(int), "mood"), new InputStageElement("Weight", typeof(double), "weight") })
 			.UpdateStateVarRectifier(rectifier);
 		new LocalAssessmentStageInfo(Assessment("Tones", "threshold")).UpdateStateVarRectifier(rectifier);
 		Assert.Equal(typeof(double), rectifier.typeMapping["weight"].valueType);
 		Assert.Equal(typeof(double), rectifier.typeMapping["threshold"].valueType);
+		Assert.Empty(rectifier.unsatisfiedVariables);
 
 		Assert.Throws<KeyMismatchException>(() => new SurveyStageInfo("L", "T", "Q", "", "", "weight").UpdateStateVarRectifier(rectifier));
 		Assert.Throws<KeyMismatchException>(() => new LocalAssessmentStageInfo(Assessment("Tones", "mood")).UpdateStateVarRectifier(rectifier));
