@@ -117,7 +117,7 @@ public class Host
 				default: output.AppendLine("Unknown command: " + line); break;
 			}
 		}
-		catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException || ex is InvalidOperationException || ex is NullReferenceException)
+		catch (Exception ex)
 		{
 			output.AppendLine("Cannot do that: " + ex.Message);
 		}
