@@ -29,14 +29,11 @@ namespace BGC.Audio
 	{
 		private float endTime = -1f;
 
-		public IBGCStream Stream { get; private set; }
-
-		public bool IsPlaying => Stream != null && Time.time < endTime;
+		public bool IsPlaying => Time.time < endTime;
 
 		/// <param name="loop">Plays the stream until it is stopped.</param>
 		public void PlayStream(IBGCStream stream, bool loop)
 		{
-			Stream = stream;
 			endTime = loop ? float.MaxValue : Time.time + (float)stream.Duration;
 		}
 
@@ -46,11 +43,7 @@ namespace BGC.Audio
 			endTime = -1f;
 		}
 
-		public void Clear()
-		{
-			Stop();
-			Stream = null;
-		}
+		public void Clear() => Stop();
 	}
 }
 
