@@ -95,7 +95,12 @@ public class Host
 				case "toggle": ((Toggle)controls[int.Parse(argument) - 1]).isOn ^= true; break;
 				case "choose":
 					Dropdown dropdown = (Dropdown)controls[int.Parse(pair[0]) - 1];
-					dropdown.value = int.Parse(pair[1]) - 1;
+					int option = int.Parse(pair[1]) - 1;
+					if (option < 0 || option >= dropdown.options.Count)
+					{
+						throw new ArgumentOutOfRangeException(nameof(option), $"dropdown {pair[0]} has no option {pair[1]}");
+					}
+					dropdown.value = option;
 					dropdown.RefreshShownValue();
 					break;
 				case "click":

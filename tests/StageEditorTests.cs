@@ -76,6 +76,9 @@ public class StageEditorTests : HostTest
 		Assert.Contains("[2]C v", Do("edit 1"));
 		Do("choose 2 1", "submit");
 		Assert.Equal("A", Stage<SubBatteryStageInfo>(0).batteryName);
+		Assert.Contains("Cannot do that: dropdown 2 has no option 4", Do("choose 2 4"));
+		Do("submit");
+		Assert.Equal("A", Stage<SubBatteryStageInfo>(0).batteryName);
 	}
 
 	[Fact]
