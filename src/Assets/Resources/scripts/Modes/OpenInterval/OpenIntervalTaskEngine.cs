@@ -89,7 +89,7 @@ public class OpenIntervalTaskEngine : ModePanel
 	private double presentationTime = -1;
 	private string assessmentName = "";
 	private readonly List<double> responseTimes = new List<double>();
-	private bool priorTrailTimeout;
+	private bool priorTrialTimeout;
 	
 	//Initialize Engine
 	private void Awake()
@@ -236,10 +236,10 @@ public class OpenIntervalTaskEngine : ModePanel
 				taskButton.interactable = true;
 				stim.BuildSet(targetSet);
 
-				if (priorTrailTimeout)
+				if (priorTrialTimeout)
 				{
 					stateTimer = Time.time;
-					priorTrailTimeout = false;
+					priorTrialTimeout = false;
 				}
 				else
 				{
@@ -322,7 +322,7 @@ public class OpenIntervalTaskEngine : ModePanel
 		taskStartTime = Epoch.Time;
 
 		feedbackEndTime = 0;
-		priorTrailTimeout = false;
+		priorTrialTimeout = false;
 
 		assessmentName = assessment.Name;
 		//fallback to generating an assessment name if empty to prevent data loss
@@ -387,7 +387,7 @@ public class OpenIntervalTaskEngine : ModePanel
 		LogManager.LogOpenIntervalTrial(trialNum, false, false, true, trialStartTime, presentationTime, -1, assessment.GetLoggedParameters());
 		trialNum++;
 		algorithm.SubmitTrialResult(false);
-		priorTrailTimeout = true;
+		priorTrialTimeout = true;
 	}
 
 	//Display visual feedback components
