@@ -37,24 +37,24 @@ public class AddDogsMonkeysMode : AddSpecialModeBase
 
 	public override void LoadFromBatteryStageUIInfo(BatteryStageUIInfo info)
 	{
-		var asBreak = info.StageInfo as DogsAndMonkeysStageInfo;
-		if (asBreak == null)
+		var asDogsAndMonkeys = info.StageInfo as DogsAndMonkeysStageInfo;
+		if (asDogsAndMonkeys == null)
 		{
 			throw new ArgumentException("Unable to cast DogsAndMonkeysStageInfo.  Probably wrong type.");
 		}
-		assessmentLabel.Text = asBreak.assessmentLabel;
-		showEndingScore.Toggled = asBreak.showScore;
+		assessmentLabel.Text = asDogsAndMonkeys.assessmentLabel;
+		showEndingScore.Toggled = asDogsAndMonkeys.showScore;
 	}
 
 	public override void UpdateBatteryStageUIInfo(BatteryStageUIInfo info)
 	{
-		var asBreak = info.StageInfo as DogsAndMonkeysStageInfo;
-		if (asBreak == null)
+		var asDogsAndMonkeys = info.StageInfo as DogsAndMonkeysStageInfo;
+		if (asDogsAndMonkeys == null)
 		{
 			throw new ArgumentException("Unable to cast DogsAndMonkeysStageInfo.  Probably wrong type.");
 		}
-		asBreak.assessmentLabel = assessmentLabel.Text;
-		asBreak.showScore = showEndingScore.Toggled;
+		asDogsAndMonkeys.assessmentLabel = assessmentLabel.Text;
+		asDogsAndMonkeys.showScore = showEndingScore.Toggled;
 	}
 
 	public override void Reset()
