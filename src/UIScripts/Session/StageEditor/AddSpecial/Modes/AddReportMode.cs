@@ -184,7 +184,7 @@ public class AddReportMode : AddSpecialModeBase
 
     public void AddPlot()
     {
-        var newEntry = new AddSpecial.LKBWidgetContainer("Variable Label", "variableName", $"X", typeof(List<PlotPoint>));
+        var newEntry = new AddSpecial.LKBWidgetContainer("Variable Label", "variableName", "X", typeof(List<PlotPoint>));
         newEntry.GetButton().onClick.AddListener(() => { DeleteReportPressed(newEntry); });
         int siblingIndex;
         GameObject parent;
