@@ -205,12 +205,12 @@ namespace AddSpecial
 
             labelInput = widgetFactory.CreateInputFieldWidget(settingWidget, Label, null, WidgetFactory.EditorWidgetFormattingOptions.DefaultInputField, InputField.ContentType.Standard, SubmitLabel).GetComponent<InputField>();
 
-            WidgetFactory.EditorWidgetFormattingOptions stringTypeToWidgetTypeConversion = WidgetFactory.EditorWidgetFormattingOptions.Parameters;
+            WidgetFactory.EditorWidgetFormattingOptions keyFormattingOptions = WidgetFactory.EditorWidgetFormattingOptions.Parameters;
             if (KeyType == typeof(List<PlotPoint>))
             {
-                stringTypeToWidgetTypeConversion = WidgetFactory.EditorWidgetFormattingOptions.CustomList;
+                keyFormattingOptions = WidgetFactory.EditorWidgetFormattingOptions.CustomList;
             }
-            keyInput = widgetFactory.CreateInputFieldWidget(settingWidget, Key, null, stringTypeToWidgetTypeConversion, InputField.ContentType.Alphanumeric, SubmitKey).GetComponent<InputField>();
+            keyInput = widgetFactory.CreateInputFieldWidget(settingWidget, Key, null, keyFormattingOptions, InputField.ContentType.Alphanumeric, SubmitKey).GetComponent<InputField>();
         }
 
         private void SubmitLabel(string input)
